@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using ValteVel.Services;
-using WSLib;
 
 namespace ValteVel
 {

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace ValteVel.Tests
+{
+    // Runs ValteVel.exe as a user starts it (mono, MONO_IOMAP=all) from the tests' output folder,
+    // where the build put it, its stand-ins and the .cfg files it reads.
+    public sealed class App : IDisposable
+    {
+        public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly Process process;
+
+        public App()
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "ValteVel.exe") { WorkingDirectory = Dir, UseShellExecute = false };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            process = Process.Start(info);
+            WaitForPort(8181);
+            WaitForPort(5000);
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+
+        private static void WaitForPort(int port)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                try
+                {
+                    using (TcpClient client = new TcpClient("localhost", port))
+                        return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            throw new TimeoutException("ValteVel did not listen on port " + port);
+        }
+
+        public static string Send(string command)
+        {
+            using (ClientWebSocket socket = new ClientWebSocket())
+            {
+                socket.ConnectAsync(new Uri("ws://localhost:8181"), CancellationToken.None).Wait();
+                socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(command)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+                byte[] buffer = new byte[65536];
+                WebSocketReceiveResult result = socket.ReceiveAsync(new ArraySegment<byte>(buffer), new CancellationTokenSource(30000).Token).Result;
+                socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait();
+                return Encoding.UTF8.GetString(buffer, 0, result.Count);
+            }
+        }
+
+        public static HttpResponseMessage Get(string path)
+        {
+            using (HttpClient client = new HttpClient())
+                return client.GetAsync("http://localhost:5000" + path).Result;
+        }
+
+        public static string Page()
+        {
+            return Get("/").Content.ReadAsStringAsync().Result;
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<App>
+    {
+    }
+}
