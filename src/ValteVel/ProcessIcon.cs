@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 using ValteVel.Properties;
 
@@ -7,6 +8,8 @@ namespace ValteVel
     class ProcessIcon : IDisposable
     {
         private NotifyIcon ni;
+        // Server calls SetTip and Alert from its connection threads; the icon is changed on the thread that made it.
+        private SynchronizationContext ui = new WindowsFormsSynchronizationContext();
 
         public ProcessIcon()
         {
@@ -25,12 +28,12 @@ namespace ValteVel
 
         public void SetTip(int clients)
         {
-            ni.Text = string.Format("ValteVel - clients: {0}", clients);
+            ui.Post(state => ni.Text = string.Format("ValteVel - clients: {0}", clients), null);
         }
 
         public void Alert(int timeout, string title, string text)
         {
-            ni.ShowBalloonTip(timeout, title, text, ToolTipIcon.Info);
+            ui.Post(state => ni.ShowBalloonTip(timeout, title, text, ToolTipIcon.Info), null);
         }
 
         private void POS_Click(object sender, EventArgs e)

@@ -63,6 +63,20 @@ namespace ValteVel.Tests
             }
         }
 
+        // Saves a settings file as the program's user would, beside ValteVel.exe.
+        public static void Save(string file, params string[] lines)
+        {
+            File.WriteAllLines(Path.Combine(Dir, file), lines);
+        }
+
+        // Removes every saved setting, so that each test starts from none.
+        public static void Reset()
+        {
+            foreach (string file in Directory.GetFiles(Dir, "*.cfg"))
+                File.Delete(file);
+            File.Delete(Path.Combine(Dir, "euronet.ini"));
+        }
+
         public static HttpResponseMessage Get(string path)
         {
             using (HttpClient client = new HttpClient())
