@@ -102,7 +102,7 @@ namespace ValteVel
                 case "/TaxAgent":
                     response.ContentType = "text/html; charset=utf-8";
                     TaxAgent taxAgent = new TaxAgent();
-                    if (taxAgent.Write(ReadFormData(request)))
+                    if (taxAgent.Write(EncryptValue(ReadFormData(request), "SecretKey")))
                     {
                         response.Redirect("./");
                         response.Close();
@@ -111,9 +111,18 @@ namespace ValteVel
                 case "/POS":
                     response.ContentType = "text/html; charset=utf-8";
                     Configs.POS pos = new Configs.POS();
-                    if (pos.Write(ReadFormData(request)))
+                    if (pos.Write(EncryptValue(ReadFormData(request), "SecretID")))
                     {
                         ValteVel.Services.POS.CreateEuronetIni();
+                        response.Redirect("./");
+                        response.Close();
+                    }
+                    break;
+                case "/Printers":
+                    response.ContentType = "text/html; charset=utf-8";
+                    Configs.Printers printers = new Configs.Printers();
+                    if (printers.Write(ReadFormData(request)))
+                    {
                         response.Redirect("./");
                         response.Close();
                     }
@@ -170,6 +179,16 @@ namespace ValteVel
                 values = HttpUtility.UrlDecode(reader.ReadToEnd()).Split(new Char[] { '&' });
             }
 
+            return values;
+        }
+
+        private string[] EncryptValue(string[] values, string key)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (values[i].StartsWith(key + "="))
+                    values[i] = key + "=" + Services.POS.EncryptPassword(values[i].Substring(key.Length + 1));
+            }
             return values;
         }
 
@@ -516,7 +535,7 @@ namespace ValteVel
                                                 </div>                                            
                                                 <div id = ""SecretIDGroup"" class=""form-group col"">
                                                     <label for=""SecretID"">Secret ID</label>
-                                                    <input class=""form-control"" type=""text"" id =""POSSecretID"" name=""SecretID"" value={pos.SecretID}>
+                                                    <input class=""form-control"" type=""text"" id =""POSSecretID"" name=""SecretID"" value={Services.POS.DecryptPassword(pos.SecretID)}>
                                                 </div>        
                                             </div>
                                             <div class=""row"">
@@ -581,7 +600,7 @@ namespace ValteVel
             return $@"<div class=""row mt-3 mb-3"">
                                         <div class=""form-group col"">
                                             <label for=""Type"">Εκτυπωτής</label>
-                                            <select class=""form-select w-50"" name=""TypeMachine"" id=""TypeMachine"">
+                                            <select class=""form-select w-50"" name=""PrinterName"" id=""TypeMachine"">
                                                 {htmlPrinters}
                                             </select>
                                         </div>

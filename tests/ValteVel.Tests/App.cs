@@ -22,6 +22,7 @@ namespace ValteVel.Tests
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "ValteVel.exe") { WorkingDirectory = Dir, UseShellExecute = false };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables["OPOS_DEVICES"] = Path.Combine(Dir, "opos-devices");
             process = Process.Start(info);
             WaitForPort(8181);
             WaitForPort(5000);
@@ -81,6 +82,23 @@ namespace ValteVel.Tests
         {
             using (HttpClient client = new HttpClient())
                 return client.GetAsync("http://localhost:5000" + path).Result;
+        }
+
+        // Posts a form as a browser does; the redirect is not followed.
+        public static HttpResponseMessage Post(string path, string form)
+        {
+            using (HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                return client.PostAsync("http://localhost:5000" + path, new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+        }
+
+        public static string[] Read(string file)
+        {
+            return File.ReadAllLines(Path.Combine(Dir, file));
+        }
+
+        public static string Encrypt(string secret)
+        {
+            return Services.POS.EncryptPassword(secret);
         }
 
         public static string Page()

@@ -84,7 +84,7 @@ namespace ValteVel.Tests
 
         private static void SaveTerminal(string terminal)
         {
-            string secret = "SecretID=" + Services.POS.EncryptPassword("s3cret=");
+            string secret = "SecretID=" + App.Encrypt("s3cret=");
             switch (terminal)
             {
                 case "Cardlink": App.Save("POS.cfg", "Type=1", "IpAddress=10.0.0.5", "Port=4000", "TypeMachine=1"); break;
