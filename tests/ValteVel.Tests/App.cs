@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ValteVel.Tests
@@ -16,6 +17,7 @@ namespace ValteVel.Tests
     public sealed class App : IDisposable
     {
         public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string ServicesFile = Path.Combine(Dir, "scm-services");
         private readonly Process process;
 
         public App()
@@ -23,6 +25,7 @@ namespace ValteVel.Tests
             ProcessStartInfo info = new ProcessStartInfo("mono", "ValteVel.exe") { WorkingDirectory = Dir, UseShellExecute = false };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["OPOS_DEVICES"] = Path.Combine(Dir, "opos-devices");
+            info.EnvironmentVariables["SCM_SERVICES"] = ServicesFile;
             process = Process.Start(info);
             WaitForPort(8181);
             WaitForPort(5000);
@@ -76,6 +79,15 @@ namespace ValteVel.Tests
             foreach (string file in Directory.GetFiles(Dir, "*.cfg"))
                 File.Delete(file);
             File.Delete(Path.Combine(Dir, "euronet.ini"));
+            File.Delete(ServicesFile);
+        }
+
+        // Answers the message box that asking waits on, as a user does, with the key of a button.
+        public static T Answer<T>(Task<T> asking, string title, string key)
+        {
+            while (!asking.Wait(500))
+                Process.Start("xdotool", "search --name \"^" + title + "$\" windowfocus --sync key " + key).WaitForExit();
+            return asking.Result;
         }
 
         public static HttpResponseMessage Get(string path)
