@@ -82,12 +82,18 @@ namespace ValteVel.Tests
             File.Delete(ServicesFile);
         }
 
-        // Answers the message box that asking waits on, as a user does, with the key of a button.
-        public static T Answer<T>(Task<T> asking, string title, string key)
+        // Answers the message box that asking waits on with the key of a button, pressed and not
+        // released: Mono hands a late key release to the next message box. Tells whether there was one.
+        public static bool Answer(Task asking, string title, string key)
         {
+            bool answered = false;
             while (!asking.Wait(500))
-                Process.Start("xdotool", "search --name \"^" + title + "$\" windowfocus --sync key " + key).WaitForExit();
-            return asking.Result;
+            {
+                Process xdotool = Process.Start("xdotool", "search --name \"^" + title + "$\" keydown --window %1 " + key);
+                xdotool.WaitForExit();
+                answered |= xdotool.ExitCode == 0;
+            }
+            return answered;
         }
 
         public static HttpResponseMessage Get(string path)

@@ -57,14 +57,18 @@ namespace ValteVel.Tests
         }
 
         [Fact]
-        public void UninstallRemovesTheServiceOnlyWhenConfirmed()
+        public async Task UninstallRemovesTheServiceOnlyWhenConfirmed()
         {
             Call("Install");
 
-            Assert.Equal(200, App.Answer(Task.Run(() => Call("Uninstall")), "Uninstall service", "n"));
+            Task<int> declined = Task.Run(() => Call("Uninstall"));
+            Assert.True(App.Answer(declined, "Uninstall service", "n"));
+            Assert.Equal(200, await declined);
             Assert.Equal(string.Format(Installed, 4), Services());
 
-            Assert.Equal(200, App.Answer(Task.Run(() => Call("Uninstall")), "Uninstall service", "y"));
+            Task<int> confirmed = Task.Run(() => Call("Uninstall"));
+            Assert.True(App.Answer(confirmed, "Uninstall service", "y"));
+            Assert.Equal(200, await confirmed);
             Assert.Equal("", Services());
         }
 
