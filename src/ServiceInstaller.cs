@@ -88,27 +88,12 @@ public static class ServiceInstaller
 
     public static void Uninstall(string serviceName)
     {
-        IntPtr scm = OpenSCManager(ScmAccessRights.AllAccess);
-        try
+        RunOnService(serviceName, ServiceAccessRights.AllAccess, service =>
         {
-            IntPtr service = OpenService(scm, serviceName, ServiceAccessRights.AllAccess);
-            if (service == IntPtr.Zero)
-                throw new ApplicationException("Service not installed.");
-            try
-            {
-                StopService(service);
-                if (!DeleteService(service))
-                    throw new ApplicationException("Could not delete service " + Marshal.GetLastWin32Error());
-            }
-            finally
-            {
-                CloseServiceHandle(service);
-            }
-        }
-        finally
-        {
-            CloseServiceHandle(scm);
-        }
+            StopService(service);
+            if (!DeleteService(service))
+                throw new ApplicationException("Could not delete service " + Marshal.GetLastWin32Error());
+        });
     }
 
     public static void StartService(string serviceName)

@@ -119,13 +119,15 @@ namespace ValteVel.Tests
             Assert.False(IsOpen());
         }
 
-        [Fact]
-        public void OkSavesTheSerialLinkThatPostransThenUses()
+        [Theory]
+        [InlineData(nameof(OksEdpsSerial), "{\"success\":true,\"input\":\"edpstrans#2#3#2#60#sale#12.50\"}", "Type=2", "Com=3", "Baud=2", "TypeMachine=4", "Timeout=60")]
+        [InlineData(nameof(OksViva), "{\"success\":true,\"input\":\"vivatrans#client#s3cret#T1#sale#12.50\"}", "Type=1", "ClientID=client", "SecretID=s3cret", "TypeMachine=5", "TerminalID=T1")]
+        public void OkSavesTheSettingsThatPostransThenUses(string scenario, string answer, params string[] saved)
         {
-            Dialog.Run(nameof(OksEdpsSerial));
+            Dialog.Run(scenario);
 
-            Assert.Equal(new[] { "Type=2", "Com=3", "Baud=2", "TypeMachine=4", "Timeout=60" }, App.Read("POS.cfg"));
-            Assert.Equal("{\"success\":true,\"input\":\"edpstrans#2#3#2#60#sale#12.50\"}", App.Send("postrans#1#12.50"));
+            Assert.Equal(saved.Select(line => line == "SecretID=s3cret" ? "SecretID=" + App.Encrypt("s3cret") : line), App.Read("POS.cfg"));
+            Assert.Equal(answer, App.Send("postrans#1#12.50"));
         }
 
         private static void OksEdpsSerial(Dialog dialog)
@@ -137,15 +139,6 @@ namespace ValteVel.Tests
             dialog.Set("Baud", "2");
             dialog.Set("Timeout", "60");
             dialog.Click("OKbtn").Wait();
-        }
-
-        [Fact]
-        public void OkSavesVivaWithItsSecretEncrypted()
-        {
-            Dialog.Run(nameof(OksViva));
-
-            Assert.Equal(new[] { "Type=1", "ClientID=client", "SecretID=" + App.Encrypt("s3cret"), "TypeMachine=5", "TerminalID=T1" }, App.Read("POS.cfg"));
-            Assert.Equal("{\"success\":true,\"input\":\"vivatrans#client#s3cret#T1#sale#12.50\"}", App.Send("postrans#1#12.50"));
         }
 
         private static void OksViva(Dialog dialog)
