@@ -42,7 +42,7 @@ public static class ServiceInstaller
     private static extern int ControlService(IntPtr hService, ServiceControl dwControl, SERVICE_STATUS lpServiceStatus);
 
     [DllImport("advapi32.dll", EntryPoint = "StartService", SetLastError = true)]
-    private static extern int StartServiceNative(IntPtr hService, int dwNumServiceArgs, int lpServiceArgVectors);
+    private static extern int StartServiceNative(IntPtr hService, int dwNumServiceArgs, IntPtr lpServiceArgVectors);
 
     public static bool ServiceIsInstalled(string serviceName)
     {
@@ -131,7 +131,7 @@ public static class ServiceInstaller
 
     private static void StartService(IntPtr service)
     {
-        StartServiceNative(service, 0, 0);
+        StartServiceNative(service, 0, IntPtr.Zero);
         if (!WaitForServiceStatus(service, ServiceState.StartPending, ServiceState.Running))
             throw new ApplicationException("Unable to start service");
     }
