@@ -10,7 +10,7 @@ namespace ValteVel.Tests
     public class EdpsServiceTests
     {
         private static readonly string Config = Path.Combine(App.Dir, "EDPS.Terminal.Service", "EDPS.Terminal.Service.exe.config");
-        private static readonly string Installed = "EDPOSSVR\t{0}\t" + App.Dir.TrimEnd('/') + "\\EDPS.Terminal.Service\\EDPS.Terminal.Service.exe\n";
+        internal static readonly string Installed = "EDPOSSVR\t{0}\t" + App.Dir.TrimEnd('/') + "\\EDPS.Terminal.Service\\EDPS.Terminal.Service.exe\n";
 
         public EdpsServiceTests()
         {

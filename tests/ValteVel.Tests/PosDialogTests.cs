@@ -178,17 +178,16 @@ namespace ValteVel.Tests
 
         private static void DrivesTheService(Dialog dialog)
         {
-            string installed = "EDPOSSVR\t{0}\t" + App.Dir.TrimEnd('/') + "\\EDPS.Terminal.Service\\EDPS.Terminal.Service.exe\n";
             dialog.Open();
             dialog.Set("TypeMachine", "4");
 
             Assert.True(App.Answer(dialog.Click("StartService"), "Caltatra Device Connector", "Return"));
             dialog.Click("InstService").Wait();
-            Assert.Equal(string.Format(installed, 4), File.ReadAllText(App.ServicesFile));
+            Assert.Equal(string.Format(EdpsServiceTests.Installed, 4), File.ReadAllText(App.ServicesFile));
             dialog.Click("StopService").Wait();
-            Assert.Equal(string.Format(installed, 1), File.ReadAllText(App.ServicesFile));
+            Assert.Equal(string.Format(EdpsServiceTests.Installed, 1), File.ReadAllText(App.ServicesFile));
             dialog.Click("StartService").Wait();
-            Assert.Equal(string.Format(installed, 4), File.ReadAllText(App.ServicesFile));
+            Assert.Equal(string.Format(EdpsServiceTests.Installed, 4), File.ReadAllText(App.ServicesFile));
             Assert.True(App.Answer(dialog.Click("UnInstService"), "Uninstall service", "y"));
             Assert.Equal("", File.ReadAllText(App.ServicesFile));
         }
