@@ -6,6 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using WSServer;
@@ -27,7 +28,7 @@ namespace ValteVel
         private Server()
         {
             this.allSockets = new List<IWebSocketConnection>();                               // WEBSOCKET SERVER
-            this.server = new WebSocketServer("ws://0.0.0.0:8181", true);
+            this.server = new WebSocketServer("ws://127.0.0.1:8181", true);       //this machine's browser only
             this.server.ListenerSocket.NoDelay = true;                      //websocket speed optimisation
             this.server.RestartAfterListenError = true;
             
@@ -384,6 +385,11 @@ namespace ValteVel
                                 return;
                             }
                         }
+                        else
+                        {
+                            displayError(socket, "Please configure POS settings");
+                            return;
+                        }
                 }
                 else
                 {
@@ -450,18 +456,27 @@ namespace ValteVel
                 return;
             }
 
-            if (checkTransaction && baseS1Call(cmd, serverinput, out serveroutput))
+            try
             {
-                socket.Send(serveroutput);
+                if (checkTransaction && baseS1Call(cmd, serverinput, out serveroutput))
+                {
+                    socket.Send(serveroutput);
+                }
+                else if (serveroutput == null)          //the device call failed and gave no answer
+                {
+                    displayError(socket, "Device call failed");
+                }
+                else
+                {
+                    socket.Send(serveroutput);
+                }
             }
-            else
+            finally
             {
-                socket.Send(serveroutput);
+                //temporary file is only created for signb commands
+                if (fileToDel!= "" && File.Exists(fileToDel))
+                    File.Delete(fileToDel);
             }
-            
-            //temporary file is only created for signb commands
-            if (fileToDel!= "" && File.Exists(fileToDel))
-                File.Delete(fileToDel);
         }
 
 
@@ -472,7 +487,7 @@ namespace ValteVel
 
         private static void displayError(IWebSocketConnection socket, String message)
         {
-            string o = "{\"success\":false,\"error\":\"" + message + "\"}";
+            string o = "{\"success\":false,\"error\":\"" + Regex.Replace(message, "[\"\\\\\\x00-\\x1f]", c => string.Format("\\u{0:x4}", (int)c.Value[0])) + "\"}";     //quotes, backslashes and control characters escaped for JSON
             socket.Send(o);
         }
     }

@@ -2,7 +2,8 @@
  * Stand-in for the vendor device drivers that ValteVel loads: XSignB.dll (S1call), S1Cardlink.dll
  * (DoTransaction), S1Epay.dll (DoEpayTransaction), XPOS.dll (DoPOSTransaction) and
  * S1OposConnector.dll (S1OposCall), and Cardlink.dll and SerialInterface.dll, which it only checks
- * for. It drives no device: each call answers with a JSON text made from what it was given.
+ * for. It drives no device: each call answers with a JSON text made from what it was given. A
+ * terminal or OPOS call given no input fails and answers nothing, as there is nothing to do.
  * Built once and put beside ValteVel.exe under each of those names.
  */
 #include <stdio.h>
@@ -82,23 +83,25 @@ int S1call(int cmd, const char *input, int size, char *buffer)
 
 int DoPOSTransaction(const char *input, int size, char *buffer)
 {
+    if (*input == 0)
+        return 0;
     return to_buffer(answer(-1, input), size, buffer);
 }
 
 int DoTransaction(int cmd, const char *input, char **result)
 {
-    *result = answer(cmd, input);
-    return 1;
+    *result = *input == 0 ? NULL : answer(cmd, input);
+    return *result != NULL;
 }
 
 int DoEpayTransaction(int cmd, const char *input, char **result)
 {
-    *result = answer(cmd, input);
-    return 1;
+    *result = *input == 0 ? NULL : answer(cmd, input);
+    return *result != NULL;
 }
 
 int S1OposCall(int cmd, const char *input, char **result)
 {
-    *result = answer(cmd, input);
-    return 1;
+    *result = *input == 0 ? NULL : answer(cmd, input);
+    return *result != NULL;
 }

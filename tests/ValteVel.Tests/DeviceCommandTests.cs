@@ -82,6 +82,14 @@ namespace ValteVel.Tests
             Assert.Equal("{\"success\":false,\"error\":\"Please configure POS settings\"}", App.Send("postrans#1#12.50"));
         }
 
+        [Fact]
+        public void AFailedDeviceCallIsAnsweredWithAnError()
+        {
+            SaveTerminal("Cardlink");
+
+            Assert.Equal("{\"success\":false,\"error\":\"Device call failed\"}", App.Send("postrans#4#12.50"));
+        }
+
         private static void SaveTerminal(string terminal)
         {
             string secret = "SecretID=" + App.Encrypt("s3cret=");
