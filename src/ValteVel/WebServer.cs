@@ -65,10 +65,11 @@ namespace ValteVel
 
             while (server.IsListening)
             {
+                HttpListenerContext context = null;
                 try
                 {
-                    var context = server.GetContext();
-                    if (!context.Request.IsLocal)
+                    context = server.GetContext();
+                    if (!context.Request.IsLocal || (context.Request.RawUrl != "/" && !IsFromThisPage(context.Request)))
                     {
                         context.Response.StatusCode = 403;
                         context.Response.Close();
@@ -87,8 +88,26 @@ namespace ValteVel
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    try
+                    {
+                        context.Response.StatusCode = 500;      //a failed request is answered, else its client waits on it
+                        context.Response.Close();
+                    }
+                    catch (Exception)
+                    {
+                        //no context, or its answer had begun
+                    }
                 }
             }
+        }
+
+        // A browser names the page that sent a request in Origin and, when it is another site's, in
+        // Sec-Fetch-Site: only this page's own requests may save settings or drive the service.
+        private bool IsFromThisPage(HttpListenerRequest request)
+        {
+            string origin = request.Headers["Origin"];
+            string site = request.Headers["Sec-Fetch-Site"];
+            return (origin == null || origin == request.Url.GetLeftPart(UriPartial.Authority)) && (site == null || site == "same-origin" || site == "none");
         }
 
         private string Routing(HttpListenerContext context)
@@ -176,7 +195,7 @@ namespace ValteVel
             string[] values = new string[] { };
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
             {
-                values = HttpUtility.UrlDecode(reader.ReadToEnd()).Split(new Char[] { '&' });
+                values = Array.ConvertAll(reader.ReadToEnd().Split(new Char[] { '&' }), HttpUtility.UrlDecode);
             }
 
             return values;
@@ -313,7 +332,7 @@ namespace ValteVel
                                     xhr.onreadystatechange = function () {
                                       if (xhr.readyState === XMLHttpRequest.DONE) {
                                         if (xhr.status === 200) {
-                                          var response = JSON.parse(xhr.responseText);
+                                          var response = xhr.responseText && JSON.parse(xhr.responseText);
                                           console.log(response);
                                         } else {
                                           console.error('XHR request failed. Status:', xhr.status);
@@ -376,11 +395,11 @@ namespace ValteVel
                                             </div>
                                             <div style=""display:{(taxAgent.Type == "0" ? "block" : "none")};"" id=""PortGroup"" class=""form-group col"">
                                                 <label for=""Port"">Com Port</label>
-                                                <input class=""form-control"" type=""text"" id =""Port"" name=""Port"" value={taxAgent.Port}>
+                                                <input class=""form-control"" type=""text"" id =""Port"" name=""Port"" value=""{HttpUtility.HtmlEncode(taxAgent.Port)}"">
                                             </div>
                                             <div style=""display:{(taxAgent.Type == "1" || taxAgent.Type == "2" ? "block" : "none")};"" id=""IpGroup"" class=""form-group col"">
                                                 <label for=""Port"">IP Port</label>
-                                                <input class=""form-control"" type=""text"" id =""IpAddress"" name=""IpAddress"" value={taxAgent.IpAddress}>
+                                                <input class=""form-control"" type=""text"" id =""IpAddress"" name=""IpAddress"" value=""{HttpUtility.HtmlEncode(taxAgent.IpAddress)}"">
                                             </div>
                                         </div>
                                     </fieldset>
@@ -389,11 +408,11 @@ namespace ValteVel
                                         <div class=""row"">
                                             <div class=""form-group col"">
                                                 <label for=""DevSn"">Serial Number</label>
-                                                <input class=""form-control"" type=""text"" id =""DevSn"" name=""DevSn"" value={taxAgent.DevSn}>
+                                                <input class=""form-control"" type=""text"" id =""DevSn"" name=""DevSn"" value=""{HttpUtility.HtmlEncode(taxAgent.DevSn)}"">
                                             </div>
                                             <div class=""form-group col"">
                                                 <label for=""Registration"">Registration Key</label>
-                                                <input class=""form-control"" type=""text"" id =""Registration"" name=""Registration"" value={taxAgent.Registration}>
+                                                <input class=""form-control"" type=""text"" id =""Registration"" name=""Registration"" value=""{HttpUtility.HtmlEncode(taxAgent.Registration)}"">
                                             </div>
                                         </div>
                                     </fieldset>
@@ -402,17 +421,17 @@ namespace ValteVel
                                         <div class=""row"">
                                             <div class=""form-group col"">
                                                 <label for=""SServer"">Server</label>
-                                                <input class=""form-control"" type=""text"" id =""SServer"" name=""SServer"" value={taxAgent.SServer}>
+                                                <input class=""form-control"" type=""text"" id =""SServer"" name=""SServer"" value=""{HttpUtility.HtmlEncode(taxAgent.SServer)}"">
                                             </div>
                                             <div class=""form-group col"">
                                                 <label for=""Port"">Port</label>
-                                                <input class=""form-control"" type=""text"" id =""SPort"" name=""SPort"" value={taxAgent.SPort}>
+                                                <input class=""form-control"" type=""text"" id =""SPort"" name=""SPort"" value=""{HttpUtility.HtmlEncode(taxAgent.SPort)}"">
                                             </div>
                                         </div>
                                         <div class=""row mt-3"">
                                             <div class=""form-group col"">
                                                 <label for=""Port"">Κλειδάριθμος/AES Key</label>
-                                                <input class=""form-control"" type=""text"" id =""SPassword"" name=""SPassword"" value={taxAgent.SPassword}>
+                                                <input class=""form-control"" type=""text"" id =""SPassword"" name=""SPassword"" value=""{HttpUtility.HtmlEncode(taxAgent.SPassword)}"">
                                             </div>
                                         </div>
                                     </fieldset>
@@ -421,17 +440,17 @@ namespace ValteVel
                                         <div class=""row"">
                                             <div class=""form-group col"">
                                                 <label for=""Port"">Registration Number</label>
-                                                <input class=""form-control"" type=""text"" id =""RegNumber"" name=""RegNumber"" value={taxAgent.RegNumber}>
+                                                <input class=""form-control"" type=""text"" id =""RegNumber"" name=""RegNumber"" value=""{HttpUtility.HtmlEncode(taxAgent.RegNumber)}"">
                                             </div>
                                             <div class=""form-group col"">
                                                 <label for=""Port"">Secret Key</label>
-                                                <input class=""form-control"" type=""text"" id =""SecretKey"" name=""SecretKey"" value={Services.POS.DecryptPassword(taxAgent.SecretKey)}>
+                                                <input class=""form-control"" type=""text"" id =""SecretKey"" name=""SecretKey"" value=""{HttpUtility.HtmlEncode(Services.POS.DecryptPassword(taxAgent.SecretKey))}"">
                                             </div>
                                         </div>
                                         <div class=""row mt-3"">
                                             <div class=""form-group col"">
                                                 <label for=""Port"">Client info</label>
-                                                <input class=""form-control"" type=""text"" id =""ClientInfo"" name=""ClientInfo"" value={taxAgent.ClientInfo}>
+                                                <input class=""form-control"" type=""text"" id =""ClientInfo"" name=""ClientInfo"" value=""{HttpUtility.HtmlEncode(taxAgent.ClientInfo)}"">
                                             </div>
                                         </div>
                                     </fieldset>";
@@ -468,11 +487,11 @@ namespace ValteVel
                                             <div class=""row"">
                                                 <div id=""PortGroup"" class=""form-group col"">
                                                     <label for=""Port"">IP Address</label>
-                                                    <input class=""form-control"" type=""text"" id =""POSIpAddress"" name=""IpAddress"" value={pos.IpAddress}>
+                                                    <input class=""form-control"" type=""text"" id =""POSIpAddress"" name=""IpAddress"" value=""{HttpUtility.HtmlEncode(pos.IpAddress)}"">
                                                 </div>
                                                 <div id=""IpGroup"" class=""form-group col"">
                                                     <label for=""Port"">Port</label>
-                                                    <input class=""form-control"" type=""text"" id =""POSport"" name=""Port"" value={pos.Port}>
+                                                    <input class=""form-control"" type=""text"" id =""POSport"" name=""Port"" value=""{HttpUtility.HtmlEncode(pos.Port)}"">
                                                 </div>
                                             </div>
                                             <div id=""onlinebuttons"" style=""display:{(pos.TypeMachine == "4" && pos.Type == "1" ? "block" : "none")};"">
@@ -522,7 +541,7 @@ namespace ValteVel
                                             <div class=""row"">
                                                 <div id=""PortGroup"" class=""form-group col mt-3"">
                                                     <label for=""Port"">Timeout</label>
-                                                    <input class=""form-control"" type=""text"" id =""Timeout"" name=""Timeout"" value={pos.Timeout}>
+                                                    <input class=""form-control"" type=""text"" id =""Timeout"" name=""Timeout"" value=""{HttpUtility.HtmlEncode(pos.Timeout)}"">
                                                 </div>
                                             </div>
                                         </fieldset>
@@ -531,17 +550,17 @@ namespace ValteVel
                                             <div class=""row"">         
                                                 <div id = ""ClientIDGroup"" class=""form-group col"">
                                                     <label for=""ClientID"">Client ID</label>
-                                                    <input class=""form-control"" type=""text"" id =""POSClientID"" name=""ClientID"" value={pos.ClientID}>
+                                                    <input class=""form-control"" type=""text"" id =""POSClientID"" name=""ClientID"" value=""{HttpUtility.HtmlEncode(pos.ClientID)}"">
                                                 </div>                                            
                                                 <div id = ""SecretIDGroup"" class=""form-group col"">
                                                     <label for=""SecretID"">Secret ID</label>
-                                                    <input class=""form-control"" type=""text"" id =""POSSecretID"" name=""SecretID"" value={Services.POS.DecryptPassword(pos.SecretID)}>
+                                                    <input class=""form-control"" type=""text"" id =""POSSecretID"" name=""SecretID"" value=""{HttpUtility.HtmlEncode(Services.POS.DecryptPassword(pos.SecretID))}"">
                                                 </div>        
                                             </div>
                                             <div class=""row"">
                                                 <div id=""TerminalIDGroup"" class=""form-group col mt-3"">
                                                     <label for=""TerminalID"">Terminal ID</label>
-                                                    <input class=""form-control"" type=""text"" id =""POSTerminalID"" name=""TerminalID"" value={pos.TerminalID}>
+                                                    <input class=""form-control"" type=""text"" id =""POSTerminalID"" name=""TerminalID"" value=""{HttpUtility.HtmlEncode(pos.TerminalID)}"">
                                                 </div>
                                             </div>    
                                         </fieldset>

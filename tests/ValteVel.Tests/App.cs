@@ -95,17 +95,26 @@ namespace ValteVel.Tests
             return answered;
         }
 
-        public static HttpResponseMessage Get(string path)
+        // site is the Sec-Fetch-Site header with which a browser tells whose page sent the request.
+        public static HttpResponseMessage Get(string path, string site = null)
         {
             using (HttpClient client = new HttpClient())
+            {
+                if (site != null)
+                    client.DefaultRequestHeaders.Add("Sec-Fetch-Site", site);
                 return client.GetAsync("http://localhost:5000" + path).Result;
+            }
         }
 
-        // Posts a form as a browser does; the redirect is not followed.
-        public static HttpResponseMessage Post(string path, string form)
+        // Posts a form as a browser does, from the page at origin if one is named; the redirect is not followed.
+        public static HttpResponseMessage Post(string path, string form, string origin = null)
         {
             using (HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                if (origin != null)
+                    client.DefaultRequestHeaders.Add("Origin", origin);
                 return client.PostAsync("http://localhost:5000" + path, new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+            }
         }
 
         public static string[] Read(string file)

@@ -46,6 +46,16 @@ namespace ValteVel.Tests
         }
 
         [Fact]
+        public void AnotherSitesPageCannotInstallTheService()
+        {
+            Assert.Equal(403, (int)App.Get("/POS/Install", "cross-site").StatusCode);
+            Assert.Equal("", Services());
+
+            Assert.Equal(200, (int)App.Get("/POS/Install", "same-origin").StatusCode);
+            Assert.Equal(string.Format(Installed, 4), Services());
+        }
+
+        [Fact]
         public void StopAndStartChangeTheServiceState()
         {
             Call("Install");

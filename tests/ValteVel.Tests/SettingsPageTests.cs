@@ -32,12 +32,12 @@ namespace ValteVel.Tests
             string page = App.Page();
 
             Assert.Contains("<select class=\"form-select mb-3\" name=\"device\"", page);
-            Assert.Contains("name=\"IpAddress\" value=10.0.0.7>", page);
-            Assert.Contains("name=\"SecretKey\" value=k3y>", page);
+            Assert.Contains("name=\"IpAddress\" value=\"10.0.0.7\">", page);
+            Assert.Contains("name=\"SecretKey\" value=\"k3y\">", page);
             Assert.Contains("<option value=\"PDF\" selected>PDF</option>", page);
             Assert.Contains("<option value=\"5\" selected>Viva</option>", page);
-            Assert.Contains("name=\"ClientID\" value=client>", page);
-            Assert.Contains("name=\"SecretID\" value=s3cret>", page);
+            Assert.Contains("name=\"ClientID\" value=\"client\">", page);
+            Assert.Contains("name=\"SecretID\" value=\"s3cret\">", page);
             Assert.Contains("<option value=\"Scale1\" >Scale1</option>", page);
             Assert.Contains("<option value=\"Scale2\" selected>Scale2</option>", page);
             Assert.Contains("<option value=\"Drawer1\" selected>Drawer1</option>", page);
@@ -50,7 +50,29 @@ namespace ValteVel.Tests
 
             Assert.Equal(new[] { "Type=0", "Port=3", "IpAddress=", "DevSn=SN1", "Registration=R1", "SServer=tax.example", "SPort=443", "SPassword=aes", "RegNumber=99", "SecretKey=" + App.Encrypt("k3y"), "ClientInfo=shop" },
                 App.Read("SignB.cfg"));
-            Assert.Contains("name=\"SecretKey\" value=k3y>", App.Page());
+            Assert.Contains("name=\"SecretKey\" value=\"k3y\">", App.Page());
+        }
+
+        [Fact]
+        public void ValuesWithSpacesMarkupAmpersandsAndEqualSignsAreSavedAndShownWhole()
+        {
+            AssertRedirectedHome(App.Post("/TaxAgent", "Type=1&SPassword=a%26b%3Dc&SecretKey=x%26y&ClientInfo=Shop+%3Cb%3ENorth%3C%2Fb%3E+%22A%22"));
+
+            Assert.Equal(new[] { "Type=1", "SPassword=a&b=c", "SecretKey=" + App.Encrypt("x&y"), "ClientInfo=Shop <b>North</b> \"A\"" }, App.Read("SignB.cfg"));
+            string page = App.Page();
+            Assert.Contains("name=\"SPassword\" value=\"a&amp;b=c\">", page);
+            Assert.Contains("name=\"SecretKey\" value=\"x&amp;y\">", page);
+            Assert.Contains("name=\"ClientInfo\" value=\"Shop &lt;b&gt;North&lt;/b&gt; &quot;A&quot;\">", page);
+        }
+
+        [Fact]
+        public void OnlyThePageItselfSavesSettings()
+        {
+            Assert.Equal(HttpStatusCode.Forbidden, App.Post("/TaxAgent", "Type=1&IpAddress=10.0.0.66", "http://shop.example").StatusCode);
+            Assert.False(File.Exists(Path.Combine(App.Dir, "SignB.cfg")));
+
+            AssertRedirectedHome(App.Post("/TaxAgent", "Type=1&IpAddress=10.0.0.7", "http://localhost:5000"));
+            Assert.Equal(new[] { "Type=1", "IpAddress=10.0.0.7" }, App.Read("SignB.cfg"));
         }
 
         [Fact]
