@@ -279,6 +279,7 @@ namespace ValteVel
             }
             catch (Exception ex)
             {
+                this.UseWaitCursor = false;
                 ShowError(ex.Message);
             }
         }
@@ -609,6 +610,7 @@ namespace ValteVel
             this.SecretID.Size = new System.Drawing.Size(223, 20);
             this.SecretID.TabIndex = 47;
             this.SecretID.UseSystemPasswordChar = true;
+            this.SecretID.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form_Dirty);
             // 
             // ClientID
             // 
@@ -616,6 +618,7 @@ namespace ValteVel
             this.ClientID.Name = "ClientID";
             this.ClientID.Size = new System.Drawing.Size(217, 20);
             this.ClientID.TabIndex = 46;
+            this.ClientID.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form_Dirty);
             // 
             // label8
             // 
@@ -632,6 +635,7 @@ namespace ValteVel
             this.TerminalID.Name = "TerminalID";
             this.TerminalID.Size = new System.Drawing.Size(220, 20);
             this.TerminalID.TabIndex = 41;
+            this.TerminalID.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form_Dirty);
             // 
             // label9
             // 
