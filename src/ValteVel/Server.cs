@@ -458,11 +458,7 @@ namespace ValteVel
 
             try
             {
-                if (checkTransaction && baseS1Call(cmd, serverinput, out serveroutput))
-                {
-                    socket.Send(serveroutput);
-                }
-                else if (serveroutput == null)          //the device call failed and gave no answer
+                if (checkTransaction && !baseS1Call(cmd, serverinput, out serveroutput))
                 {
                     displayError(socket, "Device call failed");
                 }

@@ -69,6 +69,13 @@ static char *answer(int cmd, const char *input)
     return out;
 }
 
+/* Hands back a malloc'd answer; given no input, fails and answers nothing. */
+static int to_result(int cmd, const char *input, char **result)
+{
+    *result = *input == 0 ? NULL : answer(cmd, input);
+    return *result != NULL;
+}
+
 static int to_buffer(char *text, int size, char *buffer)
 {
     snprintf(buffer, size, "%s", text);
@@ -90,18 +97,15 @@ int DoPOSTransaction(const char *input, int size, char *buffer)
 
 int DoTransaction(int cmd, const char *input, char **result)
 {
-    *result = *input == 0 ? NULL : answer(cmd, input);
-    return *result != NULL;
+    return to_result(cmd, input, result);
 }
 
 int DoEpayTransaction(int cmd, const char *input, char **result)
 {
-    *result = *input == 0 ? NULL : answer(cmd, input);
-    return *result != NULL;
+    return to_result(cmd, input, result);
 }
 
 int S1OposCall(int cmd, const char *input, char **result)
 {
-    *result = *input == 0 ? NULL : answer(cmd, input);
-    return *result != NULL;
+    return to_result(cmd, input, result);
 }
