@@ -58,53 +58,53 @@ namespace ValteVel
         }
 
 
-        public static unsafe bool baseS1Call(int cmd, string input, out string s)
+        public static unsafe bool baseS1Call(int cmd, string input, out string output)
         {
-            sbyte[] array = new sbyte[2024];
-            s = null;
-            bool flag;
+            sbyte[] buffer = new sbyte[2024];
+            output = null;
+            bool succeeded;
             if (cmd == 4 || cmd == 5 || cmd == 7)
             {
                 StringBuilder stringBuilder = new StringBuilder(new string(' ', 300));
                 if (cmd == 4)
                 {
-                    flag = XLib.DoTransaction(cmd, input, out stringBuilder);
+                    succeeded = XLib.DoTransaction(cmd, input, out stringBuilder);
                 }
                 else if (cmd == 7)
                 {
-                    flag = XLib.S1OposCall(cmd, input, out stringBuilder);
+                    succeeded = XLib.S1OposCall(cmd, input, out stringBuilder);
                 }
                 else
                 {
-                    flag = XLib.DoEpayTransaction(cmd, input, out stringBuilder);
+                    succeeded = XLib.DoEpayTransaction(cmd, input, out stringBuilder);
                 }
-                if (flag)
+                if (succeeded)
                 {
-                    s = stringBuilder.ToString();
+                    output = stringBuilder.ToString();
                     return true;
                 }
             }
             else
             {
-                fixed (sbyte* ptr = array)
+                fixed (sbyte* ptr = buffer)
                 {
                     if (cmd == 6)
                     {
-                        flag = XLib.DoPOSTransaction(input, 2024, (IntPtr)((void*)ptr));
+                        succeeded = XLib.DoPOSTransaction(input, 2024, (IntPtr)ptr);
                     }
                     else
                     {
-                        flag = XLib.S1call(cmd, input, 2024, (IntPtr)((void*)ptr));
+                        succeeded = XLib.S1call(cmd, input, 2024, (IntPtr)ptr);
                     }
-                    if (flag)
+                    if (succeeded)
                     {
-                        s = new string(ptr);
+                        output = new string(ptr);
                         return true;
                     }
                     return false;
                 }
             }
-            return flag;
+            return succeeded;
         }
         
         
