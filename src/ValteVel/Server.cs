@@ -161,10 +161,10 @@ namespace ValteVel
                 {
                     "#@$1#"
                 };
-                string[] array = message.Split(stringSeparators, StringSplitOptions.None);
+                string[] parts = message.Split(stringSeparators, StringSplitOptions.None);
                 fileToDel = Path.GetTempPath() + "so" + Guid.NewGuid().ToString() + ".txt";
-                File.WriteAllText(fileToDel, array[2]);
-                serverinput = array[1] + stringSeparators[0] + fileToDel;
+                File.WriteAllText(fileToDel, parts[2]);
+                serverinput = parts[1] + stringSeparators[0] + fileToDel;
             }
             else if (message.ToLower().StartsWith("printtext"))
             {
@@ -178,9 +178,9 @@ namespace ValteVel
                 if (file.Length > 0)
                 {
                     string printer = file[0].Split('=')[1];
-                    string[] array = message.Split(stringSeparators, StringSplitOptions.None);
+                    string[] parts = message.Split(stringSeparators, StringSplitOptions.None);
                     PrintText pt = new PrintText();
-                    pt.doPrint(printer, array[2]);
+                    pt.doPrint(printer, parts[2]);
                     serveroutput = "{\"success\":true}";
                 }
                 else
@@ -200,9 +200,9 @@ namespace ValteVel
                     "#"
                 };
 
-                string[] array = message.Split(stringSeparators, StringSplitOptions.None);
-                string service = array[1];
-                string amount = array[2];
+                string[] parts = message.Split(stringSeparators, StringSplitOptions.None);
+                string service = parts[1];
+                string amount = parts[2];
                 Configs.POS pos = new Configs.POS();
                 if (File.Exists(Path.GetDirectoryName(Application.ExecutablePath) + @"\\euronet.ini"))    //EFTPOS #euronet.ini
                 {
@@ -220,7 +220,7 @@ namespace ValteVel
                                     serverinput = string.Format("{0}#{1}", "9", amount);
                                     break;
                                 case "3":
-                                    serverinput = string.Format("{0}#{1}#{2}", "4", amount, array[3]);
+                                    serverinput = string.Format("{0}#{1}#{2}", "4", amount, parts[3]);
                                     break;
                                 default:
                                     break;
@@ -296,7 +296,7 @@ namespace ValteVel
                                             serverinput = String.Format("{0}#{1}#{2}#{3}", ipAddress, port, service, amount);
                                             break;
                                         case "3":
-                                            serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", ipAddress, port, service, amount, "03", array[3]);
+                                            serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", ipAddress, port, service, amount, "03", parts[3]);
                                             break;
                                         default:
                                             break;
@@ -326,13 +326,13 @@ namespace ValteVel
                                         switch (service)
                                         {
                                             case "1":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", SetPos(activepos), clientId, secretId, terminalid, "sale", amount);
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", GetPosTransaction(activepos), clientId, secretId, terminalid, "sale", amount);
                                                 break;
                                             case "2":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", SetPos(activepos), clientId, secretId, terminalid, "refund", amount);
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", GetPosTransaction(activepos), clientId, secretId, terminalid, "refund", amount);
                                                 break;
                                             case "3":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", SetPos(activepos), clientId, secretId, terminalid, "void", amount, array[3]);      //Void proccess
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", GetPosTransaction(activepos), clientId, secretId, terminalid, "void", amount, parts[3]);      //Void proccess
                                                 break;
                                             default:
                                                 break;
@@ -343,13 +343,13 @@ namespace ValteVel
                                         switch (service)
                                         {
                                             case "1":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", SetPos(activepos), type, ipAddress, port, "sale", amount);
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", GetPosTransaction(activepos), type, ipAddress, port, "sale", amount);
                                                 break;
                                             case "2":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", SetPos(activepos), type, ipAddress, port, "refund", amount);
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}", GetPosTransaction(activepos), type, ipAddress, port, "refund", amount);
                                                 break;
                                             case "3":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", SetPos(activepos), type, ipAddress, port, "void", amount, array[3]);      //Void proccess
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", GetPosTransaction(activepos), type, ipAddress, port, "void", amount, parts[3]);      //Void proccess
                                                 break;
                                             default:
                                                 break;
@@ -360,13 +360,13 @@ namespace ValteVel
                                         switch (service)
                                         {
                                             case "1":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", SetPos(activepos), type, com, baud, timeout, "sale", amount);
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", GetPosTransaction(activepos), type, com, baud, timeout, "sale", amount);
                                                 break;
                                             case "2":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", SetPos(activepos), type, com, baud, timeout, "refund", amount);
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}", GetPosTransaction(activepos), type, com, baud, timeout, "refund", amount);
                                                 break;
                                             case "3":
-                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}#{7}", SetPos(activepos), type, com, baud, timeout, "void", amount, array[3]);      //Void proccess
+                                                serverinput = String.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}#{7}", GetPosTransaction(activepos), type, com, baud, timeout, "void", amount, parts[3]);      //Void proccess
                                                 break;
                                             default:
                                                 break;
@@ -405,18 +405,18 @@ namespace ValteVel
                 {
                     "#"
                 };
-                string[] array = message.Split(stringSeparators, StringSplitOptions.None);
+                string[] parts = message.Split(stringSeparators, StringSplitOptions.None);
 
                 try
                 {
                     if (File.Exists(Path.GetDirectoryName(Application.ExecutablePath) + @"\\S1OposConnector.dll"))
                     {
-                        if (array[1] == "scale")
+                        if (parts[1] == "scale")
                         {
                             ScaleDev scaleDev = new ScaleDev();
                             if (File.Exists(scaleDev.FilePath) && !string.IsNullOrEmpty(scaleDev.Scale))
                             {
-                                serverinput = String.Format("{0}#{1}#{2}", "Scale", scaleDev.Scale, array[2]);
+                                serverinput = String.Format("{0}#{1}#{2}", "Scale", scaleDev.Scale, parts[2]);
                             }
                             else
                             {
@@ -424,12 +424,12 @@ namespace ValteVel
                                 return;
                             }
                         }
-                        else if (array[1] == "drawer")
+                        else if (parts[1] == "drawer")
                         {
                             DrawerDev drawerDev = new DrawerDev();
                             if (File.Exists(drawerDev.FilePath) && !string.IsNullOrEmpty(drawerDev.Drawer))
                             {
-                                serverinput = String.Format("{0}#{1}#{2}", "CashDrawer", drawerDev.Drawer, array[2]);
+                                serverinput = String.Format("{0}#{1}#{2}", "CashDrawer", drawerDev.Drawer, parts[2]);
                             }
                             else
                             {
@@ -476,15 +476,14 @@ namespace ValteVel
         }
 
 
-        private static String SetPos(string activepos)
+        private static String GetPosTransaction(string activepos)
         {
             return activepos == "3" ? "mellontrans" : (activepos == "4" ? "edpstrans" : "vivatrans");
         }
 
         private static void displayError(IWebSocketConnection socket, String message)
         {
-            string o = "{\"success\":false,\"error\":\"" + Regex.Replace(message, "[\"\\\\\\x00-\\x1f]", c => string.Format("\\u{0:x4}", (int)c.Value[0])) + "\"}";     //quotes, backslashes and control characters escaped for JSON
-            socket.Send(o);
+            socket.Send("{\"success\":false,\"error\":\"" + Regex.Replace(message, "[\"\\\\\\x00-\\x1f]", c => string.Format("\\u{0:x4}", (int)c.Value[0])) + "\"}");     //quotes, backslashes and control characters escaped for JSON
         }
     }
 }
