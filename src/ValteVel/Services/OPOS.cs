@@ -22,15 +22,15 @@ namespace ValteVel.Services
             PosExplorer posExplorer = new PosExplorer();
             foreach (DeviceInfo device in posExplorer.GetDevices(DeviceCompatibilities.OposAndCompatibilityLevel1))
             {
-                string str = device.Type;
-                if (str == ADeviceType)
+                string deviceType = device.Type;
+                if (deviceType == ADeviceType)
                 {
-                    DeviceCollection devices = posExplorer.GetDevices(str);
+                    DeviceCollection devices = posExplorer.GetDevices(deviceType);
                     if (devices.Count > 0)
                     {
                         for (int index = 0; index < devices.Count; ++index)
                         {
-                            if (devices[index].Type.Equals(str))
+                            if (devices[index].Type.Equals(deviceType))
                             {
                                 if (!deviceList.ContainsKey(devices[index].ServiceObjectName))
                                     deviceList.Add(devices[index].ServiceObjectName, devices[index].ServiceObjectName);

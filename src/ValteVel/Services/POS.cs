@@ -25,7 +25,7 @@ namespace ValteVel.Services
                 File.Delete(iniPath);
             if (posConfig.TypeMachine == "2")
             {
-                POS.IniFile iniFile = new POS.IniFile(Path.GetDirectoryName(Application.ExecutablePath) + "\\\\euronet.ini");
+                POS.IniFile iniFile = new POS.IniFile(iniPath);
                 iniFile.Write("TimerA", "6", "Timers");
                 iniFile.Write("TimerC", "120", "Timers");
                 iniFile.Write("ComPort", "COM1", "Serial");

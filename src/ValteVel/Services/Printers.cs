@@ -8,9 +8,8 @@ namespace ValteVel.Services
     {
         public static Dictionary<string, string> GetPrinters()
         {
-            PrinterSettings.StringCollection installedPrinters = PrinterSettings.InstalledPrinters;
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            foreach (string printer in installedPrinters)
+            foreach (string printer in PrinterSettings.InstalledPrinters)
                 dictionary.Add(printer, printer);
             return dictionary;
         }
