@@ -227,7 +227,7 @@ namespace ValteVel
                     "TypeMachine=" + TypeMachine.SelectedValue,
                     "TerminalID=" + TerminalID.Text
                 };
-                var cfg = new ValteVel.Configs.POS(); cfg.Write(lines);
+                new ValteVel.Configs.POS().Write(lines);
             }
             else if (Type.SelectedIndex == 1)
             {
@@ -238,7 +238,7 @@ namespace ValteVel
                     "TypeMachine=" + TypeMachine.SelectedValue,
                     "Timeout=" + Timeout.Text
                 };
-                var cfg = new ValteVel.Configs.POS(); cfg.Write(lines);
+                new ValteVel.Configs.POS().Write(lines);
             }
             else
             {
@@ -248,7 +248,7 @@ namespace ValteVel
                     "Port=" + Port.Text,
                     "TypeMachine=" + TypeMachine.SelectedValue
                 };
-                var cfg = new ValteVel.Configs.POS(); cfg.Write(lines);
+                new ValteVel.Configs.POS().Write(lines);
             }
 
             ValteVel.Services.POS.CreateEuronetIni();

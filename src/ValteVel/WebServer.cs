@@ -192,13 +192,10 @@ namespace ValteVel
 
         private string[] ReadFormData(HttpListenerRequest request)
         {
-            string[] values = new string[] { };
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
             {
-                values = Array.ConvertAll(reader.ReadToEnd().Split(new Char[] { '&' }), HttpUtility.UrlDecode);
+                return Array.ConvertAll(reader.ReadToEnd().Split(new Char[] { '&' }), HttpUtility.UrlDecode);
             }
-
-            return values;
         }
 
         private string[] EncryptValue(string[] values, string key)
